@@ -601,6 +601,21 @@ namespace SelroLix.VSPK
 
 
 		/// <summary>
+		/// Applies a text license key and returns its status.
+		/// </summary>
+		[System.ComponentModel.Description("Applies a text license key and returns its status.")]
+		public FTVSPKLicenseKeyStatus ApplyTextKey(string Key)
+		{
+			FTVSPKLicenseKeyStatus KeyStatus = FTVSPKLicenseKeyStatus.ftvspkLicenseKeyInvalid;
+
+			if (!FtVspkApplyTextKey(Key, ref KeyStatus))
+				CreateExceptionAndError(FtVspkGetLastError());
+
+			return KeyStatus;
+		}
+
+
+		/// <summary>
 		/// String containing program version number.
 		/// </summary>
 		[System.ComponentModel.Description("String containing program version number.")]

@@ -59,38 +59,6 @@ namespace SelroLix.VSPK
 	}
 
 	/// <summary>
-	/// Types of esrial ports.
-	/// </summary>
-	[System.ComponentModel.Description("Type i.e. generation of the ports.")]
-	public enum FTVSPKPortType : uint
-	{
-		/// <summary>
-		/// Implicit values 0, 1 and 2 are compared with the numbers the native side reports.
-		/// </summary>
-		ftvspkPortTypePhysical,
-		ftvspkPortTypeVirtual1,
-		ftvspkPortTypeVirtual2
-	}
-
-
-	/// <summary>
-	/// No base type is given, so this is a 4-byte int inside FTVSPKInfo, with values 0 to 3 in
-	/// declaration order.
-	/// </summary>
-	[System.ComponentModel.Description("Types of licenses")]
-	public enum FTVSPKLicenseType
-	{
-		[System.ComponentModel.Description("No warranty. Trial-only version.")]
-		ftvspkLicenseDemo,
-		[System.ComponentModel.Description("Fully functional except undocumented limitations. No technical support.")]
-		ftvspkLicenseShareware,
-		[System.ComponentModel.Description("Fully functional. Technical support via forum.")]
-		ftvspkLicenseCommercialLight,
-		[System.ComponentModel.Description("Fully functional. Extended technical support via email.")]
-		ftvspkLicenseCommercial,
-	}
-
-	/// <summary>
 	/// Contains information about program version and license type.
 	/// </summary>
 	[System.ComponentModel.Description("Contains information about program version and license type.")]
