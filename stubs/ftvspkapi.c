@@ -62,6 +62,7 @@ static BOOL Enabled = 1;
 static PAIR Entries[MAX_ENTRIES];
 static unsigned EntryCount;
 static uint32_t Physical[MAX_PHYSICAL];
+static unsigned PhysicalCount;
 
 static BOOL Fail(uint32_t Code)
 {
@@ -81,25 +82,24 @@ static int ComparePorts(const void *a, const void *b)
 	return x < y ? -1 : x > y;
 }
 
-/* Reads the folder anew: an entry named ttyS<n> is physical port n+1. */
-static unsigned ScanPhysical(void)
+/* Reads the folder anew into Physical: an entry named ttyS<n> is physical port n+1. */
+static void ScanPhysical(void)
 {
 	const char *Folder = getenv("FTVSPK_DEV_DIR");
 	DIR *Dir = opendir(Folder && *Folder ? Folder : "/dev");
 	struct dirent *Entry;
-	unsigned Count = 0;
 
+	PhysicalCount = 0;
 	if (!Dir)
-		return 0;
-	while ((Entry = readdir(Dir)) && Count < MAX_PHYSICAL) {
+		return;
+	while ((Entry = readdir(Dir)) && PhysicalCount < MAX_PHYSICAL) {
 		const char *Digits = Entry->d_name + 4;
 		if (strncmp(Entry->d_name, "ttyS", 4) || !*Digits || Digits[strspn(Digits, "0123456789")])
 			continue;
-		Physical[Count++] = (uint32_t)strtoul(Digits, NULL, 10) + 1;
+		Physical[PhysicalCount++] = (uint32_t)strtoul(Digits, NULL, 10) + 1;
 	}
 	closedir(Dir);
-	qsort(Physical, Count, sizeof Physical[0], ComparePorts);
-	return Count;
+	qsort(Physical, PhysicalCount, sizeof Physical[0], ComparePorts);
 }
 
 static int Find(uint32_t PortNo1, uint32_t PortNo2)
@@ -110,11 +110,10 @@ static int Find(uint32_t PortNo1, uint32_t PortNo2)
 	return -1;
 }
 
+/* Reads the last scan of the physical ports. */
 static BOOL InUse(uint32_t PortNo)
 {
-	unsigned Count = ScanPhysical();
-
-	for (unsigned i = 0; i < Count; i++)
+	for (unsigned i = 0; i < PhysicalCount; i++)
 		if (Physical[i] == PortNo)
 			return 1;
 	for (unsigned i = 0; i < EntryCount; i++)
@@ -139,6 +138,7 @@ static BOOL Store(const PAIR *Pair)
 	PORTSETTINGS Settings = { Pair->unPortNo1, Pair->unPortNo2, PortTypePair };
 
 	if (Index < 0) {
+		ScanPhysical();
 		if (InUse(Pair->unPortNo1) || (Pair->unPortNo2 && InUse(Pair->unPortNo2)))
 			return Fail(ErrorPortAlreadyExists);
 		if (PortsUsed() + (Pair->unPortNo2 ? 2 : 1) > DEMO_PORTS || EntryCount == MAX_ENTRIES)
@@ -246,7 +246,8 @@ BOOL FtVspkEnumPhysical(uint32_t *lpunPortsCount)
 {
 	if (!lpunPortsCount)
 		return Fail(ErrorInvalidParameter);
-	*lpunPortsCount = ScanPhysical();
+	ScanPhysical();
+	*lpunPortsCount = PhysicalCount;
 	return 1;
 }
 
@@ -254,7 +255,7 @@ BOOL FtVspkGetPhysical(uint32_t unIndex, uint32_t *lpunPortNo)
 {
 	if (!lpunPortNo)
 		return Fail(ErrorInvalidParameter);
-	if (unIndex >= ScanPhysical())
+	if (unIndex >= PhysicalCount)
 		return Fail(ErrorNoMoreItems);
 	*lpunPortNo = Physical[unIndex];
 	return 1;

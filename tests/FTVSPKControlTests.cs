@@ -234,6 +234,7 @@ namespace SelroLix.VSPK.Tests
 			const string Message = "The index is past the last item.";
 			uint PortNo1 = 0, PortNo2 = 0;
 			AssertError(FTVSPKErrorCode.ftvspkErrorNoMoreItems, Message, () => FControl.GetPair(0, ref PortNo1, ref PortNo2));
+			FControl.EnumPhysical();
 			AssertError(FTVSPKErrorCode.ftvspkErrorNoMoreItems, Message, () => FControl.GetPhysical(2));
 		}
 
