@@ -232,8 +232,10 @@ namespace SelroLix.VSPK
 					case FTVSPKErrorCode.ftvspkErrorAlreadyInitialized:
 						break;
 					default:
-						// Throws unless the last error reads Ok, so an init failure normally
-						// surfaces as an FTVSPKException from the constructor.
+						// A failed init keeps no context, so its reference is released. Throws
+						// unless the last error reads Ok, so an init failure normally surfaces as
+						// an FTVSPKException from the constructor.
+						Marshal.Release(pManaged);
 						CreateExceptionAndError(FtVspkGetLastError());
 						return false;
 				}
@@ -247,10 +249,16 @@ namespace SelroLix.VSPK
 		private void ApiUninit()
 		{
 			// The flag is cleared only when the native uninit reports success; on failure it stays
-			// set.
-			if (bApiInitialized && FtVspkApiUninit(Marshal.GetIUnknownForObject(this)))
+			// set. Only then is the reference that ApiInit handed to the native side released.
+			if (bApiInitialized)
 			{
-				bApiInitialized = false;
+				IntPtr pManaged = Marshal.GetIUnknownForObject(this);
+				if (FtVspkApiUninit(pManaged))
+				{
+					bApiInitialized = false;
+					Marshal.Release(pManaged);
+				}
+				Marshal.Release(pManaged);
 			}
 		}
 		#endregion
@@ -276,10 +284,18 @@ namespace SelroLix.VSPK
 
 		~FTVSPKControl()
 		{
-			// Outside design mode, ApiUninit is called only from this finalizer. The native side
-			// is therefore released when the collector finalizes the component, not when Dispose
-			// is called.
+			// Dispose suppresses this finalizer, so it uninitializes only a component that was
+			// never disposed.
 			ApiUninit();
+		}
+
+		/// <summary>
+		/// Uninitializes the native API, so the kit's events stop reaching this component.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			ApiUninit();
+			base.Dispose(disposing);
 		}
 		#endregion
 
@@ -359,7 +375,7 @@ namespace SelroLix.VSPK
 		}
 
 		/// <summary>
-		/// Calls every subscriber in turn on the calling thread. If the target implements
+		/// Calls every subscriber in turn on the calling thread. If its own target implements
 		/// ISynchronizeInvoke and reports InvokeRequired, Invoke blocks until that thread has run
 		/// the handler. An exception from a handler called through DynamicInvoke arrives wrapped in
 		/// TargetInvocationException and stops the remaining handlers.
@@ -375,7 +391,7 @@ namespace SelroLix.VSPK
 				System.ComponentModel.ISynchronizeInvoke target = null;
 				// A target that is not ISynchronizeInvoke makes the cast throw. That exception is
 				// caught and treated as no target, so the handler is called directly.
-				try { target = (System.ComponentModel.ISynchronizeInvoke)del.Target; }
+				try { target = (System.ComponentModel.ISynchronizeInvoke)handler.Target; }
 				catch { target = null; }
 				if (target == null || !target.InvokeRequired)
 				{
@@ -873,10 +889,10 @@ namespace SelroLix.VSPK
 			IntPtr ptrGlobal;
 			string strError = null;
 
-			ptrGlobal = Marshal.AllocHGlobal(size);
+			ptrGlobal = Marshal.AllocHGlobal(size * sizeof(char));
 
 
-			uint retVal = FtVspkGetErrorMessageA(EC, ptrGlobal, 250);
+			uint retVal = FtVspkGetErrorMessageA(EC, ptrGlobal, (uint)size);
 			if (retVal > 0)
 			{
 				// PtrToStringAuto reads UTF-16 on Windows NT-family systems, matching the W

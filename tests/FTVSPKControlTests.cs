@@ -51,6 +51,19 @@ namespace SelroLix.VSPK.Tests
 			return Info;
 		}
 
+		/// <summary>
+		/// A target that reports another thread and counts the handlers handed to it.
+		/// </summary>
+		private sealed class OtherThread : ISynchronizeInvoke
+		{
+			public int Invoked;
+			public bool InvokeRequired { get { return true; } }
+			public object Invoke(Delegate Method, object[] Args) { Invoked++; return Method.DynamicInvoke(Args); }
+			public IAsyncResult BeginInvoke(Delegate Method, object[] Args) { throw new NotSupportedException(); }
+			public object EndInvoke(IAsyncResult Result) { throw new NotSupportedException(); }
+			public void OnGeneral() { }
+		}
+
 		[Fact]
 		public void NewControlReceivesEventsButNotOneMadeAtDesignTime()
 		{
@@ -191,6 +204,28 @@ namespace SelroLix.VSPK.Tests
 			Assert.Equal(11u, Port.PortNo1);
 			Assert.Equal(12u, Port.PortNo2);
 			Assert.Equal(FTVSPKPortType.ftvspkPortTypePair, Port.PortType);
+		}
+
+		[Fact]
+		public void EachHandlerRunsThroughItsOwnTarget()
+		{
+			int General = 0;
+			OtherThread Target = new OtherThread();
+			FControl.OnGeneral += Target.OnGeneral;
+			FControl.OnGeneral += () => General++;
+			FControl.SetPair(11, 12);
+			Assert.Equal(1, Target.Invoked);
+			Assert.Equal(1, General);
+		}
+
+		[Fact]
+		public void DisposedControlGetsNoMoreEvents()
+		{
+			int General = 0;
+			FControl.OnGeneral += () => General++;
+			FControl.Dispose();
+			FControl.SetPair(11, 12);
+			Assert.Equal(0, General);
 		}
 
 		[Fact]
