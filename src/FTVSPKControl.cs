@@ -156,12 +156,11 @@ namespace SelroLix.VSPK
 		private static extern bool FtVspkIsEnabled(ref bool Enabled);
 
 		/// <summary>
-		/// Despite the managed name, this binds to the FtVspkGetErrorMessageW export, so the buffer
-		/// receives wide characters and the return value is used as a character count.
+		/// The buffer receives wide characters and the return value is used as a character count.
 		/// </summary>
-		[DllImport("ftvspkapi.dll", EntryPoint = "FtVspkGetErrorMessageW",
+		[DllImport("ftvspkapi.dll",
 			 SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-		private static extern uint FtVspkGetErrorMessageA(
+		private static extern uint FtVspkGetErrorMessageW(
 			FTVSPKErrorCode ErrorCode, IntPtr ErrorMessage,
 			uint MessageLength);
 
@@ -892,7 +891,7 @@ namespace SelroLix.VSPK
 			ptrGlobal = Marshal.AllocHGlobal(size * sizeof(char));
 
 
-			uint retVal = FtVspkGetErrorMessageA(EC, ptrGlobal, (uint)size);
+			uint retVal = FtVspkGetErrorMessageW(EC, ptrGlobal, (uint)size);
 			if (retVal > 0)
 			{
 				// PtrToStringAuto reads UTF-16 on Windows NT-family systems, matching the W
