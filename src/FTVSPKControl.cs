@@ -307,11 +307,9 @@ namespace SelroLix.VSPK
 		private static void FNVSPKEvents(FTVSPKEvents Event,
 			IntPtr ulValue, IntPtr Context)
 		{
-			FTVSPKControl pMyControl = null;
-
 			// Context must be the pointer passed to FtVspkApiInit. Any other object here makes the
 			// cast throw inside the callback.
-			pMyControl = (FTVSPKControl)Marshal.GetObjectForIUnknown(Context);
+			FTVSPKControl pMyControl = (FTVSPKControl)Marshal.GetObjectForIUnknown(Context);
 
 			switch (Event)
 			{
@@ -332,12 +330,12 @@ namespace SelroLix.VSPK
 					{
 						// The native struct is copied into managed memory before handlers run, so
 						// they never touch the pointer after the callback returns.
-						FTVSPK_PROGRAMSTATE ec =
+						FTVSPK_PROGRAMSTATE FTState =
 							(FTVSPK_PROGRAMSTATE)Marshal.PtrToStructure(ulValue,
 							typeof(FTVSPK_PROGRAMSTATE));
 
 						FTVSPKProgramState retObj
-							= new FTVSPKProgramState(ref ec);
+							= new FTVSPKProgramState(ref FTState);
 
 						Fire(pMyControl.OnAppState,
 							true, retObj);
@@ -358,12 +356,12 @@ namespace SelroLix.VSPK
 					// raised.
 					if (ulValue != IntPtr.Zero)
 					{
-						FTVSPK_PORTSETTINGS ec =
+						FTVSPK_PORTSETTINGS FTSettings =
 							(FTVSPK_PORTSETTINGS)Marshal.PtrToStructure(ulValue,
 							typeof(FTVSPK_PORTSETTINGS));
 
 						FTVSPKPortInfo retObj
-							= new FTVSPKPortInfo(ref ec);
+							= new FTVSPKPortInfo(ref FTSettings);
 
 						Fire(pMyControl.OnPortSettings,
 							true, retObj);
